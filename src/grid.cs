@@ -77,7 +77,7 @@ public class Grid : MonoBehaviour
     {
         switch (Units.modeGame)
         {
-            case Units.ModeGame.CLASSIC:
+            case Units.ModeGame.Classic:
                 switch (RandomType(ratioTypeClassic))
                 {
                     case 0:
