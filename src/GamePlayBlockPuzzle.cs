@@ -1151,6 +1151,8 @@ public class GamePlayBlockPuzzle : MonoBehaviour
                 }
 
                 StartCoroutine(SetScore(total * total * 10));
+                SoundController.soundController.Combo(total - 2);
+                StartCoroutine(ShowTextPerfect(scoreBreak2.transform.position, total - 2));
                 break;
         }
     }

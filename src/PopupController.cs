@@ -324,8 +324,9 @@ public class PopupController : MonoBehaviour {
 			Units.SetBestScore (GamePlayBlockPuzzle.gamePlayBlockPuzzle.score);
 			txtBestScore.text = Units.GetBestScore ().ToString ();
 			fireWork = true;
+			SoundController.soundController.HighScore ();
 			if (BRIRARA_Lib.brirara_Lib.isConnectedToGooglePlayService) {
-				BRIRARA_Lib.brirara_Lib.ReportScore ("LEADERBOARD_ID_PLACEHOLDER", Units.GetBestScore ());
+				BRIRARA_Lib.brirara_Lib.ReportScore (GPGSIds.leaderboard_block_puzzle, Units.GetBestScore ());
 			}
 		} else {
 			txtBestScore.text = Units.GetBestScore ().ToString ();
@@ -452,7 +453,7 @@ public class PopupController : MonoBehaviour {
 	public void LeaderBoard(){
 		SoundController.soundController.ButtonClick_1 ();
 		if (BRIRARA_Lib.brirara_Lib.isConnectedToGooglePlayService) {
-			BRIRARA_Lib.brirara_Lib.ShowLeaderBoard ("LEADERBOARD_ID_PLACEHOLDER");
+			BRIRARA_Lib.brirara_Lib.ShowLeaderBoard (GPGSIds.leaderboard_block_puzzle);
 		} else {
 			// With no Play Games connection, this marks the login as user-started and tries to
 			// sign in instead of showing the board.
