@@ -26,6 +26,7 @@ namespace Example
             Application.quitting += () => quit = true;
             Scenes.Register();
             Engine.LoadScene(Units.HOME_SCENE);
+            Engine.Frame();
         }
 
         public void Wait(float seconds)
@@ -75,9 +76,11 @@ namespace Example
             MethodInfo handler = type?.GetMethod(target.Substring(dot + 1), Type.EmptyTypes);
             Object[] found = type == null ? new Object[0] : Object.FindObjectsOfType(type);
             if (handler == null || found.Length == 0) return "no such button: " + target;
-            try { handler.Invoke(found[0], null); }
-            catch (TargetInvocationException e) { Console.Error.WriteLine("Exception: " + e.InnerException); }
-            Engine.Frame();
+            Engine.Frame(() =>
+            {
+                try { handler.Invoke(found[0], null); }
+                catch (TargetInvocationException e) { Console.Error.WriteLine("Exception: " + e.InnerException); }
+            });
             return "";
         }
 

@@ -288,7 +288,8 @@ namespace UnityEngine
                 if (go.transform.parent == null) Awaken(go);
         }
 
-        public static void Frame()
+        /// <summary>Runs one frame; the host's input events, such as a click, run after Start and before Update.</summary>
+        public static void Frame(Action events = null)
         {
             frameCount++;
             var behaviours = new List<MonoBehaviour>();
@@ -300,6 +301,7 @@ namespace UnityEngine
             {
                 if (!mb.started && Live(mb)) { mb.started = true; Call(mb, "Start"); }
             }
+            events?.Invoke();
             foreach (MonoBehaviour mb in behaviours)
             {
                 if (Live(mb)) Call(mb, "Update");
