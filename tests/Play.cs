@@ -29,7 +29,7 @@ namespace Tests
             Console.SetOut(log);
             if (file == null)
             {
-                file = Path.GetTempFileName();
+                file = Path.Combine(Path.GetTempPath(), "block-puzzle-tests.prefs");
                 File.WriteAllText(file, prefs.Replace('=', '\t').Replace(';', '\n'));
             }
             this.file = file;
