@@ -93,15 +93,14 @@ public class PopupController : MonoBehaviour {
 		if (isClick) {
 			return;
 		}
+		// On the lose or start states a press does nothing, and shows no ad.
+		if (Units.state == Units.StateGame.GAME_LOSE || Units.state == Units.StateGame.GAME_START) {
+			return;
+		}
 		isClick = true;
 
 		BRIRARA_Lib.brirara_Lib.googleMobileAdsController.ShowInterstitialAd ();
 
-		// On the lose or start states isClick is left true, so the Escape key and pause stay
-		// locked until a replay or reset clears the flag.
-		if (Units.state == Units.StateGame.GAME_LOSE || Units.state == Units.StateGame.GAME_START) {
-			return;
-		}
 		if (Units.state == Units.StateGame.GAME_PLAY) {
 			StartCoroutine (ShowPause ());
 		} else {

@@ -256,12 +256,15 @@ namespace Tests
             play.Do("click PopupController.ButtonContinue\nwait 0.6");
             Assert.False(Play.Popup.panelPopup.activeSelf);
             Assert.Equal(Units.StateGame.GAME_PLAY, Units.state);
-            play.Do("click PopupController.OnClickPause\nwait 0.6\nclick PopupController.ButtonReset\nwait 1.2");
+            play.Do("click PopupController.OnClickPause\nwait 0.6");
+            Assert.DoesNotContain("Ads", play.Do("click PopupController.ButtonReset\nwait 0.6\nkey Escape\nwait 0.6"));
             Assert.Equal("", Units.GetMapData());
             Assert.Equal(0, Game.score);
             Assert.All(Game.listGrid, grid => Assert.False(grid.isEnable));
             Assert.All(Game.item, item => Assert.NotEqual(Item.TypeItem.none, item.type));
             Assert.Equal(Units.StateGame.GAME_PLAY, Units.state);
+            play.Do("key Escape\nwait 0.6");
+            Assert.True(Play.Popup.objPopupPause.activeInHierarchy);
         }
 
         [Fact]
@@ -269,7 +272,7 @@ namespace Tests
         {
             var play = new Play(Play.OneMoveLeft());
             play.Lose();
-            play.Do("key Escape\nwait 0.6");
+            Assert.DoesNotContain("Ads", play.Do("key Escape\nwait 0.6"));
             Assert.False(Play.Popup.objPopupPause.activeInHierarchy);
             play.Do("click PopupController.ButtonReplay\nwait 1\nkey Escape\nwait 0.6");
             Assert.True(Play.Popup.objPopupPause.activeInHierarchy);
