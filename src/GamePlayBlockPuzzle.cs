@@ -219,7 +219,7 @@ public class GamePlayBlockPuzzle : MonoBehaviour
 
     public void ButtonReplay()
     {
-        Application.LoadLevel("GamePlay");
+        Application.LoadLevel(Units.GAMEPLAY_SCENE);
     }
 
     public IEnumerator StartGame()

@@ -142,7 +142,7 @@ public class PopupController : MonoBehaviour {
 		SoundController.soundController.ButtonClick_1 ();
 
 		Units.SaveGame (string.Empty, string.Empty, 0);
-		StartCoroutine (ResetGame ("GamePlay"));
+		StartCoroutine (ResetGame (Units.GAMEPLAY_SCENE));
 	}
 
 	public IEnumerator ResetGame(string _scene){
@@ -155,7 +155,7 @@ public class PopupController : MonoBehaviour {
 		Units.state = Units.StateGame.GAME_START;
 		isClick = false;
 		panelPopup.SetActive (false);
-		if(_scene.Equals("GamePlay")){
+		if(_scene.Equals(Units.GAMEPLAY_SCENE)){
 			Units.state = Units.StateGame.GAME_START;
 			GamePlayBlockPuzzle.gamePlayBlockPuzzle.Reset ();
 		}else
@@ -166,7 +166,7 @@ public class PopupController : MonoBehaviour {
 
 	public void ButtonHomePause(){
 		SoundController.soundController.ButtonClick_1 ();
-		StartCoroutine (ResetGame ("Home"));
+		StartCoroutine (ResetGame (Units.HOME_SCENE));
 	}
 
 	//Setting music
@@ -411,7 +411,7 @@ public class PopupController : MonoBehaviour {
 		objGameOver.SetActive (false);
 		panelPopup.SetActive (false);
 		isClick = false;
-        SceneManager.LoadSceneAsync("Home");
+        SceneManager.LoadSceneAsync(Units.HOME_SCENE);
 	}
 
 	public void ButtonHomeGameOver(){

@@ -80,7 +80,7 @@ public class HomeController : MonoBehaviour
     public void ButtonPlay()
     {
         SoundController.soundController.ButtonClick_1();
-        SceneManager.LoadSceneAsync("GamePlay");
+        SceneManager.LoadSceneAsync(Units.GAMEPLAY_SCENE);
     }
 
     public void ButtonSetting()
