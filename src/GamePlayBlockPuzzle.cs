@@ -146,7 +146,7 @@ public class GamePlayBlockPuzzle : MonoBehaviour
     {
         // Height/width ratio. Above 2.1 the top bar and bottom are moved for tall screens. Between
         // 1.6 and 2.1 only the board is rescaled.
-        float autoSet = (float)Screen.height / (float)Screen.width;
+        float autoSet = (float)Screen.height / Screen.width;
         if (autoSet > 2.1f)
         {
             rtTop.anchoredPosition = new Vector2(0, -65);
@@ -193,9 +193,9 @@ public class GamePlayBlockPuzzle : MonoBehaviour
         // 0.5625 is 9/16. A 1080×2340 screen gives aspect 0.4615, so the board is scaled by about
         // 0.82 to fit the narrower width.
         float scaleValue = 0.5625f;
-        float aspectRatio = (float)Screen.width / (float)Screen.height;
+        float aspectRatio = (float)Screen.width / Screen.height;
         float autoSetScale = aspectRatio / scaleValue;
-        tfContainer.transform.localScale = Vector3.one * autoSetScale;
+        tfContainer.localScale = Vector3.one * autoSetScale;
     }
 
     public void Reset()
@@ -250,7 +250,7 @@ public class GamePlayBlockPuzzle : MonoBehaviour
             for (int i = 0; i < listGrid.Count; i++)
             {
                 // A value v restores sprite and colour index v-1, matching SaveData's +1 encoding.
-                int value = int.Parse(dataMap[i].ToString());
+                int value = int.Parse(dataMap[i]);
                 if (value == 0)
                 {
                     continue;
@@ -332,12 +332,11 @@ public class GamePlayBlockPuzzle : MonoBehaviour
                                         SoundController.soundController.SelectItem();
                                         isProgress = true;
                                         objDrag = itemSelected.tfContainer.gameObject;
-                                        Vector2 currentTouch = currentTouchDown;
                                         // Lifts the dragged piece 3 units (scaled by ratioScene)
                                         // above the finger so it stays visible while being
                                         // dragged.
-                                        objDrag.transform.position = new Vector2(currentTouch.x, currentTouch.y + (3f * Units.ratioScene));
-                                        itemSelected.SelectItem(currentTouch);
+                                        objDrag.transform.position = new Vector2(currentTouchDown.x, currentTouchDown.y + (3f * Units.ratioScene));
+                                        itemSelected.SelectItem(currentTouchDown);
                                     }
                                 }
                             }
@@ -550,8 +549,7 @@ public class GamePlayBlockPuzzle : MonoBehaviour
         obj.transform.localScale = Vector3.one;
         obj.transform.localPosition = position;
 
-        Grid value = obj.GetComponent<Grid>();
-        return value;
+        return obj.GetComponent<Grid>();
     }
 
     void SetGridOn(List<Index> listIndex)
@@ -947,8 +945,6 @@ public class GamePlayBlockPuzzle : MonoBehaviour
     /// </summary>
     bool VisibleItem(Grid gridCheck, List<Index> listIndex)
     {
-        bool result = true;
-
         for (int i = 0; i < listIndex.Count; i++)
         {
             Index index = listIndex[i];
@@ -972,7 +968,7 @@ public class GamePlayBlockPuzzle : MonoBehaviour
                 return false;
             }
         }
-        return result;
+        return true;
     }
 
     void SetGridOff()
@@ -1026,8 +1022,6 @@ public class GamePlayBlockPuzzle : MonoBehaviour
     /// </summary>
     bool CheckVisible(List<Index> listIndex)
     {
-        bool result = true;
-
         for (int i = 0; i < listIndex.Count; i++)
         {
             Index index = listIndex[i];
@@ -1051,7 +1045,7 @@ public class GamePlayBlockPuzzle : MonoBehaviour
                 return false;
             }
         }
-        return result;
+        return true;
     }
 
     void RemoveGrid()
