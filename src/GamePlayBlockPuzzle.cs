@@ -146,17 +146,17 @@ public class GamePlayBlockPuzzle : MonoBehaviour
     {
         // Height/width ratio. Above 2.1 the top bar and bottom are moved for tall screens. Between
         // 1.6 and 2.1 only the board is rescaled.
-        float autoSet = (float)Screen.height / Screen.width;
-        if (autoSet > 2.1f)
+        float screenRatio = (float)Screen.height / Screen.width;
+        if (screenRatio > 2.1f)
         {
             rtTop.anchoredPosition = new Vector2(0, -65);
             tfBottom.localPosition = new Vector2(0, -7.5f);
             MultiScene();
         }
-        else if (autoSet > 1.6f)
+        else if (screenRatio > 1.6f)
         {
             MultiScene();
-            if(autoSet >= 2f)
+            if(screenRatio >= 2f)
             {
                 tfBottom.localPosition = new Vector2(0, -7.5f);
             }
@@ -602,15 +602,15 @@ public class GamePlayBlockPuzzle : MonoBehaviour
 
         if (listRowClear.Count > 0)
         {
-            List<int> row = new List<int>();
+            List<int> listRow = new List<int>();
             for (int i = 0; i < listRowClear.Count; i++)
             {
-                if (row.Contains(listRowClear[i].row))
+                if (listRow.Contains(listRowClear[i].row))
                 {
                     continue;
                 }
 
-                row.Add(listRowClear[i].row);
+                listRow.Add(listRowClear[i].row);
                 for (int k = 0; k < column; k++)
                 {
                     _grid[listRowClear[i].row, k].SetSpriteRender(spriteTile[(int)itemSelected.color]);
@@ -621,14 +621,14 @@ public class GamePlayBlockPuzzle : MonoBehaviour
 
         if (listColumnClear.Count > 0)
         {
-            List<int> column = new List<int>();
+            List<int> listColumn = new List<int>();
             for (int i = 0; i < listColumnClear.Count; i++)
             {
-                if (column.Contains(listColumnClear[i].col))
+                if (listColumn.Contains(listColumnClear[i].col))
                 {
                     continue;
                 }
-                column.Add(listColumnClear[i].col);
+                listColumn.Add(listColumnClear[i].col);
                 for (int j = 0; j < row; j++)
                 {
                     _grid[j, listColumnClear[i].col].SetSpriteRender(spriteTile[(int)itemSelected.color]);

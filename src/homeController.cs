@@ -27,7 +27,7 @@ public class HomeController : MonoBehaviour
     private bool isSetting = false;
     private bool isSound = true;
     private bool isMusic = true;
-    private bool moveFinished = false;
+    private bool isMoving = false;
 
     private void Start()
     {
@@ -87,7 +87,7 @@ public class HomeController : MonoBehaviour
     {
         // While a slide is running, further toggles are ignored so opposing coroutines cannot
         // fight over the same buttons.
-        if (moveFinished) return;
+        if (isMoving) return;
 
         SoundController.soundController.ButtonClick_1();
         // The 0.4 s lock covers the longest open slide, 0.25 s move plus 0.15 s delay on Exit.
@@ -132,9 +132,9 @@ public class HomeController : MonoBehaviour
 
     public IEnumerator CheckMove()
     {
-        moveFinished = true;
+        isMoving = true;
         yield return new WaitForSeconds(0.4f);
-        moveFinished = false;
+        isMoving = false;
     }
 
     public void ButtonExit()
