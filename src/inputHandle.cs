@@ -21,7 +21,7 @@ public class InputHandle : MonoBehaviour
             }
         }
 
-        // Swipes are recorded only while the game is running.
+        // Swipes are recorded only in the GAME_START state.
         if (Units.state == Units.StateGame.GAME_START)
         {
             if (Input.touchCount > 0)
