@@ -11,7 +11,7 @@ namespace Tests
         static GamePlayBlockPuzzle Game => Play.GamePlay;
 
         [Fact]
-        public void G1_LayoutFollowsTheScreenRatio()
+        public void LayoutFollowsTheScreenRatio()
         {
             new Play().Enter();
             Assert.Equal(1f, Game.tfContainer.localScale.x, 3);
@@ -22,7 +22,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G2_TutorialRunsFourScriptedStepsThenDealsAHand()
+        public void TutorialRunsFourScriptedStepsThenDealsAHand()
         {
             var play = new Play();
             Assert.Contains("HHHHHH", play.Enter() + play.Do("show"));
@@ -37,7 +37,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G3_NewGameHasAnEmptyBoardAndThreeDistinctEasyPieces()
+        public void NewGameHasAnEmptyBoardAndThreeDistinctEasyPieces()
         {
             new Play("HELPGAME=i:0;BestScore=i:120").Enter();
             Assert.Equal(0, Game.score);
@@ -49,7 +49,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G4_DraggedPiecePreviewsWhereItLandsAndIsPlaced()
+        public void DraggedPiecePreviewsWhereItLandsAndIsPlaced()
         {
             var play = new Play(Play.Saved(Play.Board(false, 0, 0, 0, 1, 0, 2, 0, 3, 0, 4, 0, 5), "7,0,0"));
             play.Enter();
@@ -79,7 +79,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G5_RowAndColumnClearTogetherForFortyWithTheCombo()
+        public void RowAndColumnClearTogetherForFortyWithTheCombo()
         {
             var play = new Play(Play.OneMoveLeft());
             play.Enter();
@@ -106,7 +106,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G6_HandRefillsAndLocksPiecesThatFitNowhereUntilTheyFit()
+        public void HandRefillsAndLocksPiecesThatFitNowhereUntilTheyFit()
         {
             var play = new Play(Play.Saved(Play.Board(false), "1,0,0"));
             play.Enter();
@@ -141,7 +141,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G7_LeavingAndPlayingAgainResumesTheSavedGame()
+        public void LeavingAndPlayingAgainResumesTheSavedGame()
         {
             var play = new Play("HELPGAME=i:0");
             play.Enter();
@@ -171,7 +171,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G8_GameOverWipesTheSaveAndRecordsAHigherBest()
+        public void GameOverWipesTheSaveAndRecordsAHigherBest()
         {
             var play = new Play(Play.OneMoveLeft());
             brirara_Lib.LoginGooglePlayService();
@@ -200,7 +200,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G9_WatchingTheVideoGivesTenTapsThatClearCells()
+        public void WatchingTheVideoGivesTenTapsThatClearCells()
         {
             var play = new Play(Play.OneMoveLeft());
             play.Enter();
@@ -246,7 +246,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G10_PauseContinueAndResetInPlace()
+        public void PauseContinueAndResetInPlace()
         {
             var play = new Play(Play.Saved(Play.Board(true, 0, 0, 5, 5), "1,2,3", 40));
             play.Enter();
@@ -279,7 +279,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G11_GameOverPopupReplaysSignsInShowsTheBoardAndGoesHome()
+        public void GameOverPopupReplaysSignsInShowsTheBoardAndGoesHome()
         {
             var play = new Play(Play.OneMoveLeft());
             play.Lose();
@@ -298,7 +298,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G12_ReplayButtonReloadsTheGamePlayScene()
+        public void ReplayButtonReloadsTheGamePlayScene()
         {
             var play = new Play(Play.OneMoveLeft());
             play.Enter();
@@ -310,7 +310,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G13_SwipeOverTheBoardIsRecordedOnlyWhileTheGameStarts()
+        public void SwipeOverTheBoardIsRecordedOnlyWhileTheGameStarts()
         {
             var play = new Play(Play.Saved(Play.Board(false), "1,0,0"));
             play.Enter();

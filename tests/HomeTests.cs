@@ -7,7 +7,7 @@ namespace Tests
     public class HomeTests
     {
         [Fact]
-        public void H1_OpenAppliesSavedSwitchesHidesBannerAndPlaysMusic()
+        public void OpenAppliesSavedSwitchesHidesBannerAndPlaysMusic()
         {
             var play = new Play("SOUND=s:ON");
             string screen = play.Do("wait 0.1\nshow");
@@ -19,7 +19,7 @@ namespace Tests
         }
 
         [Fact]
-        public void H2_PlayLoadsTheGamePlayScene()
+        public void PlayLoadsTheGamePlayScene()
         {
             var play = new Play();
             play.Do("click HomeController.ButtonPlay\nwait 0.1");
@@ -28,7 +28,7 @@ namespace Tests
         }
 
         [Fact]
-        public void H3_SettingsButtonsSlideOutWithEscapeAndBackWithTheButton()
+        public void SettingsButtonsSlideOutWithEscapeAndBackWithTheButton()
         {
             var play = new Play();
             string open = play.Do("key Escape\nwait 0.5\nshow");
@@ -48,7 +48,7 @@ namespace Tests
         }
 
         [Fact]
-        public void H4_SoundToggleMutesEveryEffectAndIsSaved()
+        public void SoundToggleMutesEveryEffectAndIsSaved()
         {
             var play = new Play();
             play.Do("click HomeController.ButtonSound");
@@ -66,7 +66,7 @@ namespace Tests
         }
 
         [Fact]
-        public void H5_MusicToggleMutesTheMusicAndIsSaved()
+        public void MusicToggleMutesTheMusicAndIsSaved()
         {
             var play = new Play();
             Assert.Contains("music: playing", play.Do("click HomeController.ButtonMusic\nshow"));
@@ -80,13 +80,13 @@ namespace Tests
         }
 
         [Fact]
-        public void H6_RateOpensTheStorePage()
+        public void RateOpensTheStorePage()
         {
             Assert.Contains("Store: the game's page opens", new Play().Do("click HomeController.ButtonRate"));
         }
 
         [Fact]
-        public void H7_ExitQuitsTheProgram()
+        public void ExitQuitsTheProgram()
         {
             var play = new Play();
             play.Do("click HomeController.ButtonExit");
